@@ -39,15 +39,19 @@ namespace Bounce {
 
         public void Update(KeyboardState state, GamePadState padState, List<Ball> balls) {
             // Thumbstick tilt speeds the paddle up by 3 per frame, capped at 20 times the tilt, so
-            // releasing the stick makes the cap 0 and stops it.
-            if (padState.ThumbSticks.Left.X > 0) {
+            // releasing the stick makes the cap 0 and stops it. Left or Right held counts as the
+            // stick pushed fully that way.
+            float tilt = padState.ThumbSticks.Left.X;
+            if (state.IsKeyDown(Keys.Left)) tilt = -1;
+            if (state.IsKeyDown(Keys.Right)) tilt = 1;
+            if (tilt > 0) {
                 speed += 3f;
             }
-            else if (padState.ThumbSticks.Left.X < 0) {
+            else if (tilt < 0) {
                 speed -= 3f;
             }
 
-            maxspeed = padState.ThumbSticks.Left.X * 20;
+            maxspeed = tilt * 20;
             if (speed > 0) {
                 if (speed > maxspeed) {
                     speed = maxspeed;
