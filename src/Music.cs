@@ -152,7 +152,7 @@ namespace Bounce
                 {
                     volume -= 0.02f;
                 }
-                if (volume < 0)
+                if (volume <= 0)
                 {
                     Stop();
                     FadeIn();
