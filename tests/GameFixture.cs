@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Reflection;
@@ -89,10 +88,10 @@ namespace Bounce.Tests
             return done();
         }
 
-        /// <summary>Runs one mode's update with the pad going from one state to the next.</summary>
-        public void Pad(string update, GamePadState now, GamePadState old = default)
+        /// <summary>Runs one mode's update with the pad going from all released to this state.</summary>
+        public void Pad(string update, GamePadState now)
         {
-            Set("oldPadState", old);
+            Set("oldPadState", default(GamePadState));
             Set("padState", now);
             MethodInfo method = typeof(Game).GetMethod(update, BindingFlags.Instance | BindingFlags.NonPublic);
             method.Invoke(Game, method.GetParameters().Length == 0 ? new object[0] : new object[] { Time });
