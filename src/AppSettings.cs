@@ -38,7 +38,7 @@ namespace Bounce
         public void Save()
         {
             var storageFile = GetMachineStoreAsAppropriateForCurrentPlatform();
-            var settingsStream = storageFile.CreateFile(filename);
+            using var settingsStream = storageFile.CreateFile(filename);
 
             var serializer = new XmlSerializer(this.GetType());
             serializer.Serialize(settingsStream, this);
@@ -58,7 +58,7 @@ namespace Bounce
             AppSettings settings;
             if (storageFile.FileExists(filename))
             {
-                var settingsStream = storageFile.OpenFile(filename, FileMode.Open);
+                using var settingsStream = storageFile.OpenFile(filename, FileMode.Open);
 
                 var serializer = new XmlSerializer(typeof(AppSettings));
                 settings = serializer.Deserialize(settingsStream) as AppSettings;

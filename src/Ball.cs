@@ -76,14 +76,14 @@ namespace Bounce {
         }
 
         /// <summary>
-        /// Swaps out exactly horizontal headings: 0 becomes -7 and -180 becomes -173, so the ball
-        /// never runs flat.
+        /// Swaps out exactly horizontal headings: 0 becomes -7 and -180 or 180 becomes -173, so the
+        /// ball never runs flat.
         /// </summary>
         public float RandomAngle(int min, int max) {
             float angle = random.Next(min, max);
             if (angle == 0)
                 angle = -7;
-            if (angle == -180)
+            if (angle == -180 || angle == 180)
                 angle = -173;
             return angle;
         }

@@ -428,9 +428,10 @@ namespace Bounce
             {
                 gameMode = GameModes.Start;
             }
-            // ButtonPressed is true only on the frame a button goes down, so all four must go down
-            // on the same frame to reset the scores.
-            if (ButtonPressed(Buttons.Y) && ButtonPressed(Buttons.X) && ButtonPressed(Buttons.A) && ButtonPressed(Buttons.B))
+            // The scores reset on the frame the last of the four buttons goes down while the other
+            // three are held.
+            if (padState.IsButtonDown(Buttons.Y) && padState.IsButtonDown(Buttons.X) && padState.IsButtonDown(Buttons.A) && padState.IsButtonDown(Buttons.B)
+                && (ButtonPressed(Buttons.Y) || ButtonPressed(Buttons.X) || ButtonPressed(Buttons.A) || ButtonPressed(Buttons.B)))
             {
                 debug = "Scores Reset";
                 ResetHighscores();
@@ -756,6 +757,7 @@ namespace Bounce
                 {
                     music.FadeOut();
                     gameMode = GameModes.GameOver;
+                    messageVisible = false;
                     NewMessage("Congratulations",3000);
                     
 
@@ -793,6 +795,7 @@ namespace Bounce
                 // Advancing first makes the message show the one-based number of the new zone;
                 // BuildLevel gets that same value.
                 currentLevel++;
+                messageVisible = false;
                 NewMessage("Warping to Zone " + currentLevel, 2000);
                 StartWarp();
                 levels.BuildLevel(currentLevel);
@@ -816,6 +819,7 @@ namespace Bounce
             {
                 music.FadeOut();
                 gameMode = GameModes.GameOver;
+                messageVisible = false;
                 NewMessage("Game Over", 3000);
             }
 
@@ -895,14 +899,15 @@ namespace Bounce
                 gameMode = GameModes.Menu;
             }
 
-            // Unlike the A button path, Enter leaves without resetting or fading the music back
-            // in.
+            // Enter leaves as the A button does, resetting the music and fading it back in.
             if (oldState.IsKeyUp(Keys.Enter) && state.IsKeyDown(Keys.Enter))
             {
                 scoreProcedure = true;
                 scoreInList = false;
                 newHighScore = false;
                 menuLevel = false;
+                music.Reset();
+                music.FadeIn();
                 gameMode = GameModes.Menu;
             }
 

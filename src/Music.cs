@@ -136,6 +136,7 @@ namespace Bounce
 
         public void FadeTracks()
         {
+            fadeIn = false;
             fade = true;
         }
 

@@ -241,6 +241,14 @@ namespace Bounce.Tests
             Assert.Equal(3, balls.Count(b => b.powerBall));
             Catch("M", balls);
             Assert.Equal(3, balls.Count(b => b.alive));
+
+            // No split heading runs flat between the side walls.
+            for (int seed = 0; seed < 2000; seed++)
+            {
+                var ball = new Ball(null, null, seed);
+                ball.Split(Vector2.Zero, 10);
+                Assert.True(Math.Abs(Direction(ball).Y) > 0.01f, "seed " + seed);
+            }
         }
 
         [Fact]

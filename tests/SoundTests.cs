@@ -66,6 +66,16 @@ namespace Bounce.Tests
             game.Call("StartNewGame", 1);
             Assert.True(MusicUntil(() => MediaPlayer.State == MediaState.Playing));
             Assert.Same(songs[1], MediaPlayer.Queue.ActiveSong);
+
+            // A game started while the menu track is still fading in switches tracks too.
+            music.Reset();
+            music.SetTrack(0);
+            music.FadeIn();
+            music.UpdateMusic(Time);
+            music.UpdateMusic(Time);
+            game.Call("StartNewGame", 1);
+            Assert.True(MusicUntil(() => !(bool)Get(music, "fade")));
+            Assert.Same(songs[1], MediaPlayer.Queue.ActiveSong);
         }
 
         [Fact]
