@@ -117,7 +117,6 @@ namespace Bounce.Tests
             Frame();
             Levels levels = Get<Levels>("levels");
             while (levels.loading) levels.Update(Get<Brick[,]>("wall"));
-            Set("messageVisible", false);
             Call("StartNewGame", zone);
             Frame();
             Assert.True(FramesUntil(() => !levels.loading && !Get<bool>("warping") && !Get<bool>("warpBegin")));

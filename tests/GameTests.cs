@@ -119,7 +119,6 @@ namespace Bounce.Tests
             game.Frame(Keys.Up);
             game.Frame();
 
-            game.Set("messageVisible", false);
             game.Frame(Keys.Enter);
             Assert.Equal("Game", game.Mode);
             game.Frame();
@@ -131,7 +130,6 @@ namespace Bounce.Tests
         public void WarpRaisesTheStarSpeedBuildsTheZoneAndReadiesTheBall()
         {
             game.Frame();
-            game.Set("messageVisible", false);
             game.Call("StartNewGame", 1);
             game.Frame();
             Assert.Equal("Warping to Zone 1", Message);
