@@ -96,7 +96,7 @@ namespace Bounce {
 
                 // Offset from paddle centre to ball, clamped to half a width; positive when the
                 // ball is left of centre.
-                float relative = MathHelper.Clamp(paddle.Bounds().Center.X - position.X, (float)(paddle.width / 2 * -1), (float)(paddle.width / 2));
+                float relative = MathHelper.Clamp(paddle.Bounds().Center.X - position.X, paddle.width / 2 * -1, paddle.width / 2);
                 float percent = (paddle.width / 2) - (paddle.width / 2 * -1);
                 // Maps the offset to 0..1; e.g. width 150: right edge 0, centre 0.5, left edge 1.
                 float len = (relative - (paddle.width / 2 * -1)) / percent;

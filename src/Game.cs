@@ -554,10 +554,10 @@ namespace Bounce
             // Clamped after all input so that repeated presses cannot push the value out of range;
             // highestLevel comes from saved settings and can be below 1, and then Clamp gives 1 as
             // the upper bound is smaller.
-            selectedLevel = (int)MathHelper.Clamp(selectedLevel, 1, appSettings.highestLevel);
+            selectedLevel = MathHelper.Clamp(selectedLevel, 1, appSettings.highestLevel);
             // The four menu items are indexed 0 to 3; the underline positions below depend on this
             // range.
-            menuSelected = (int)MathHelper.Clamp(menuSelected, 0, 3);
+            menuSelected = MathHelper.Clamp(menuSelected, 0, 3);
 
             if (menuSelected == 0)
             {

@@ -62,7 +62,7 @@ namespace Bounce
                         currentTrack = 1;
                 }
 
-                currentTrack = (int)MathHelper.Clamp((float)currentTrack, 0, 4);
+                currentTrack = MathHelper.Clamp(currentTrack, 0, 4);
 
                 Debug.WriteLine("Track finished, skip to " + currentTrack);
 

@@ -70,7 +70,7 @@ namespace Bounce {
                 multi = 1;
 
             // Lives are kept within 0 to 10, so extra lives beyond 10 are lost.
-            lives = (int)MathHelper.Clamp((float)lives, 0, 10);
+            lives = MathHelper.Clamp(lives, 0, 10);
             Clamp();
         }
 

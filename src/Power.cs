@@ -122,7 +122,7 @@ namespace Bounce {
                 spriteBatch.Draw(sprite, new Rectangle(rect.X, rect.Y, 28, 20), color);
                 // The letter is centred horizontally by its measured width and raised 9 pixels to
                 // sit near the middle.
-                spriteBatch.DrawString(font, letter, new Vector2(Bounds().Center.X - (int)((float)(font.MeasureString(letter).X / 2)), Bounds().Center.Y - 9), Color.Black);
+                spriteBatch.DrawString(font, letter, new Vector2(Bounds().Center.X - (int)(font.MeasureString(letter).X / 2), Bounds().Center.Y - 9), Color.Black);
             }
         }
     }
