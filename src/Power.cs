@@ -92,19 +92,13 @@ namespace Bounce {
                         case "+":
                             paddle.lives++;
                             break;
-                        // Revives every dead brick that is not white across the whole array
-                        // bounds, so destroyed bricks return.
+                        // Revives every dead brick on the wall that is not white, so destroyed
+                        // bricks return.
                         case "R":
-                            int upper = wall.GetUpperBound(0);
-                            int right = wall.GetUpperBound(1);
-                            int left = wall.GetLowerBound(0);
-                            for (int outer = left; outer <= upper; outer++)
-                                for (int inner = wall.GetLowerBound(1); inner <= right; inner++) {
-                                    Brick b = wall[outer, inner];
-                                    if (b.color != Color.White) {
-                                        if (!b.alive) {
-                                            b.alive = true;
-                                        }
+                            foreach (Brick b in wall)
+                                if (b.color != Color.White) {
+                                    if (!b.alive) {
+                                        b.alive = true;
                                     }
                                 }
                             break;
