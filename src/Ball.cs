@@ -97,9 +97,9 @@ namespace Bounce {
                 // Offset from paddle centre to ball, clamped to half a width; positive when the
                 // ball is left of centre.
                 float relative = MathHelper.Clamp(paddle.Bounds().Center.X - position.X, paddle.width / 2 * -1, paddle.width / 2);
-                float percent = (paddle.width / 2) - (paddle.width / 2 * -1);
+                float range = (paddle.width / 2) - (paddle.width / 2 * -1);
                 // Maps the offset to 0..1; e.g. width 150: right edge 0, centre 0.5, left edge 1.
-                float len = (relative - (paddle.width / 2 * -1)) / percent;
+                float len = (relative - (paddle.width / 2 * -1)) / range;
                 float angle = -20;
                 // Scaled to 0..40 steps of 3.5 degrees, giving -20 (right edge) to -160 (left
                 // edge); at the centre, 20 steps give -90.
@@ -145,7 +145,7 @@ namespace Bounce {
                     hitPaddle = false;
 
                     Brick collidedBrick = null;
-                    int collisionCount = 0;
+                    int steps = 0;
                     bool abort = false;
                     while (true) {
                         position += direction * .5f;
@@ -159,9 +159,9 @@ namespace Bounce {
                             break;
                         }
                         else {
-                            collisionCount++;
+                            steps++;
                             // After 100 steps with no contact the ball is killed, costing no life.
-                            if (collisionCount > 100) {
+                            if (steps > 100) {
                                 Console.WriteLine("Collision brick can't be found, abort and reset.");
                                 abort = true;
                                 break;
